@@ -1,0 +1,12 @@
+using PluginHelper;
+using System.Collections.Generic;
+
+namespace MEFPluginHelper.Helpers.Plugin
+{
+
+    public delegate void EventHandlerSinglePluginLoadCompleted(int functionType, bool isSuccess);
+
+    public delegate void EventHandlerPluginCOMMPathDictionaryInitReady(Dictionary<string, int> pluginCOMMPathoDic);
+
+    public delegate void EventHandlerPluginInfoDictionaryInitReady(Dictionary<int, PluginInfo> pluginInfoDic);
+}
