@@ -109,12 +109,12 @@ namespace MEFPluginHelper
             }
             catch (FileNotFoundException ex)
             {
-                LogHelper.Log(TAG, ex.Message, methodName: "GetAppIconFromLogoPath");
+                LogHelper.Log(TAG, ex.Message, memberName: "GetAppIconFromLogoPath");
                 appIconGetter.IsChange = true;
             }
             catch (DirectoryNotFoundException ex)
             {
-                LogHelper.Log(TAG, ex.Message, methodName: "GetAppIconFromLogoPath");
+                LogHelper.Log(TAG, ex.Message, memberName: "GetAppIconFromLogoPath");
                 appIconGetter.IsChange = true;
             }
 
@@ -145,7 +145,7 @@ namespace MEFPluginHelper
         private static readonly string fullpath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
 
 
-        public static string ProArtExePath = fullpath.Substring(0, (fullpath.LastIndexOf(processname)));
+        public static string ProArtExePath = fullpath.Substring(0, (fullpath.LastIndexOf(Path.DirectorySeparatorChar) + 1));
         public static string ProgramDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         public static readonly string LocalAppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
         public static readonly string DataSubFolder = @"\ASUS\ProArt Creator Hub";

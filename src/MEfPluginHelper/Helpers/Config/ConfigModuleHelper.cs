@@ -33,7 +33,7 @@ namespace MEFPluginHelper.Helpers.Config
 
             if (!string.IsNullOrEmpty(nonEmptyCurrentFolderPath))
             {
-                string fullJsonFilePath = nonEmptyCurrentFolderPath + "\\" + GlobalVariable.ModuleConfigFile;
+                string fullJsonFilePath = Path.Combine(nonEmptyCurrentFolderPath, GlobalVariable.ModuleConfigFile);
                 LogHelper.Log(TAG, "config filePath: " + fullJsonFilePath);
                 try
                 {

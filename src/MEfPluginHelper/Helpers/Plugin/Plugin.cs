@@ -1,4 +1,4 @@
-using PluginHelper;
+using PluginInfo = MEFPluginHelper.Helpers.Plugin.PluginHelper.PluginInfo;
 using System.Collections.Generic;
 
 namespace MEFPluginHelper.Helpers.Plugin

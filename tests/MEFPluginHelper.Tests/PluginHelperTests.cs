@@ -1,0 +1,133 @@
+using BRIVERIAPluginInterface;
+using MEFPluginHelper.Helpers.Config;
+using MEFPluginHelper.Helpers.Plugin;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+// PluginHelper.Instance is one per process and ConfigModule.json has one place
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MEFPluginHelper.Tests
+{
+    public class PluginHelperTests
+    {
+        private static readonly string TestDll = typeof(RecordingPlugin).Assembly.Location;
+        private static readonly string HelperFolder = Path.GetDirectoryName(new Uri(typeof(PluginHelper).Assembly.CodeBase).LocalPath);
+        private static readonly string ConfigPath = Path.Combine(HelperFolder, "ConfigModule.json");
+
+        private Dictionary<string, int> commPaths;
+        private Dictionary<int, PluginHelper.PluginInfo> infos;
+
+        public static Info PageSet(int functionType, int pageControlType, string moduleName, int isEnable = 1)
+        {
+            return new Info { functionType = functionType, pageControlType = pageControlType, moduleName = moduleName, isEnable = isEnable };
+        }
+
+        public static string ConfigJson(string dllPath, params Info[] pageSets)
+        {
+            return ConfigJson(new Item { dllPath = dllPath, pageSets = pageSets });
+        }
+
+        private static string ConfigJson(params Item[] items)
+        {
+            return JsonConvert.SerializeObject(new ConfigJsonObject { Items = items });
+        }
+
+        /// <summary>
+        /// A PluginHelper with empty dictionaries, made as the private constructor makes Instance
+        /// </summary>
+        private static PluginHelper NewPluginHelper()
+        {
+            return (PluginHelper)Activator.CreateInstance(typeof(PluginHelper), true);
+        }
+
+        private void Load(PluginHelper helper, string configJson)
+        {
+            File.WriteAllText(ConfigPath, configJson);
+            helper.SetEventPluginCOMMPathDictionaryInitReady(dic => commPaths = dic);
+            helper.SetEventPluginInfoDictionaryInitReady(dic => infos = dic);
+            helper.LoadMefDll();
+        }
+
+        [Fact]
+        public void LoadMefDll_GivesEnabledPluginsIdsAndCommPathsAndLoadsTheirChildren()
+        {
+            PluginHelper helper = PluginHelper.Instance;
+            var loadCompleted = new List<string>();
+            helper.SetEventSinglePluginLoadCompleted((functionType, isSuccess) => loadCompleted.Add(functionType + ":" + isSuccess));
+
+            Load(helper, ConfigJson(TestDll, PageSet(110, 1, "DisplayMain"), PageSet(110, 2, "DisplayMenu"), PageSet(230, 1, "Parent")));
+
+            var expected = new Dictionary<string, int>
+            {
+                ["MainWindow:DisplayMain"] = 110000,
+                ["MainWindow:DisplayMenu"] = 110001,
+                ["MainWindow:Parent"] = 230000,
+                ["MainWindow:Parent:Child"] = 110100,
+            };
+            Assert.Equal(expected, commPaths);
+            Assert.Equal(new[] { 110000, 110001, 230000, 110100 }, infos.Keys);
+            Assert.Equal(2, infos[110001].PageControlType);
+            Assert.Equal(new[] { "110:True" }, loadCompleted);
+            foreach (KeyValuePair<string, int> pair in expected)
+            {
+                var plugin = (RecordingPlugin)infos[pair.Value].Plugin;
+                Assert.Equal(pair.Key, plugin.PluginCOMMPath);
+                Assert.Equal(pair.Value, plugin.PluginID);
+                string received = Assert.Single(plugin.Received);
+                Assert.StartsWith("300:", received);
+                JObject command = JObject.Parse(received.Substring("300:".Length));
+                Assert.Equal("SetProArtFunctionType", (string)command["Command"]);
+                Assert.Equal(infos[pair.Value].FunctionType, (int)command["Parameters"][0]["ProArtFunctionType"]);
+            }
+            Assert.Contains(infos[110100].Plugin, ((RecordingPlugin)infos[230000].Plugin).ChildPlugins);
+        }
+
+        [Fact]
+        public void PluginEvents_ReachTheHandlersThatTheHostSet()
+        {
+            PluginHelper helper = NewPluginHelper();
+            var raised = new List<string>();
+            helper.SetEventAppLoadingPageShow(isShow => raised.Add("loading:" + isShow));
+            helper.SetEventRequestPluginData(data => raised.Add("request:" + data));
+
+            Load(helper, ConfigJson(TestDll, PageSet(110, 1, "DisplayMain")));
+            var plugin = (RecordingPlugin)infos[110000].Plugin;
+            plugin.ShowLoadingPage(true);
+            plugin.RequestPluginData("{}");
+
+            Assert.Equal(new[] { "loading:True", "request:{}" }, raised);
+        }
+
+        [Fact]
+        public void LoadMefDll_SkipsDisabledPageSetsMissingDllsAndDllsWithoutPlugins()
+        {
+            Load(NewPluginHelper(), ConfigJson(
+                new Item { dllPath = TestDll, pageSets = new[] { PageSet(110, 1, "DisplayMain", 0) } },
+                new Item { dllPath = Path.Combine(HelperFolder, "Missing.dll"), pageSets = new[] { PageSet(120, 1, "Missing") } },
+                new Item { dllPath = typeof(IASUSPlugin).Assembly.Location, pageSets = new Info[0] }));
+
+            Assert.Empty(commPaths);
+            Assert.Empty(infos);
+        }
+
+        [Fact]
+        public void LoadMefDll_WithoutConfigFile_HandsOverEmptyDictionaries()
+        {
+            PluginHelper helper = NewPluginHelper();
+            File.Delete(ConfigPath);
+            helper.SetEventPluginCOMMPathDictionaryInitReady(dic => commPaths = dic);
+            helper.SetEventPluginInfoDictionaryInitReady(dic => infos = dic);
+
+            helper.LoadMefDll();
+
+            Assert.Empty(commPaths);
+            Assert.Empty(infos);
+            Assert.Equal("", ConfigModuleHelper.GetConfigJsonString(HelperFolder));
+        }
+    }
+}
