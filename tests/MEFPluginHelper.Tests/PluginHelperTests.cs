@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // PluginHelper.Instance is one per process and ConfigModule.json has one place
@@ -101,6 +102,29 @@ namespace MEFPluginHelper.Tests
             plugin.RequestPluginData("{}");
 
             Assert.Equal(new[] { "loading:True", "request:{}" }, raised);
+        }
+
+        [Fact]
+        public void Broadcasts_ReachTheHostHandlersAndEveryPlugin()
+        {
+            PluginHelper helper = NewPluginHelper();
+            var host = new List<string>();
+            helper.SetEventPluginLanguageChange((sender, languageCode) => host.Add("language:" + languageCode));
+            helper.SetEventBroadcastDataToPlugin(data => host.Add("data:" + data));
+            helper.SetEventPluginUIThemeChange(theme => host.Add("theme:" + theme));
+            Load(helper, ConfigJson(TestDll, PageSet(110, 1, "DisplayMain"), PageSet(110, 2, "DisplayMenu")));
+
+            helper.InvokeEventPluginLanguageChange("fr-FR");
+            helper.InvokeEventBroadcastDataToPlugin("{}");
+            helper.InvokeEventPluginUIThemeChange("Dark");
+
+            var expected = new[] { "language:fr-FR", "data:{}", "theme:Dark" };
+            Assert.Equal(expected, host);
+            Assert.Equal(2, infos.Count);
+            foreach (PluginHelper.PluginInfo info in infos.Values)
+            {
+                Assert.Equal(expected, ((RecordingPlugin)info.Plugin).Received.Skip(1));
+            }
         }
 
         [Fact]

@@ -89,14 +89,38 @@ namespace MEFPluginHelper.Helpers.Plugin
             EventPluginLanguageChange = pluginLanguageChange;
         }
 
+        /// <summary>
+        /// Send the language change to all plugins
+        /// </summary>
+        public void InvokeEventPluginLanguageChange(string languageCode)
+        {
+            EventPluginLanguageChange?.Invoke(this, languageCode);
+        }
+
         public void SetEventBroadcastDataToPlugin(BRIVERIAPluginInterface.EventHandlerReceivePluginData broadcastDataToPlugin)
         {
             EventBroadcastDataToPlugin = broadcastDataToPlugin;
         }
 
+        /// <summary>
+        /// Broadcast the main program's data to all plugins
+        /// </summary>
+        public void InvokeEventBroadcastDataToPlugin(string data)
+        {
+            EventBroadcastDataToPlugin?.Invoke(data);
+        }
+
         public void SetEventPluginUIThemeChange(BRIVERIAPluginInterface.EventHandlerUIThemeChange pluginUIThemeChange)
         {
             EventPluginUIThemeChange = pluginUIThemeChange;
+        }
+
+        /// <summary>
+        /// Send the theme change to all plugins
+        /// </summary>
+        public void InvokeEventPluginUIThemeChange(string theme)
+        {
+            EventPluginUIThemeChange?.Invoke(theme);
         }
         #endregion
 
