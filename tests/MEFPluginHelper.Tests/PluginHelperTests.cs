@@ -46,9 +46,19 @@ namespace MEFPluginHelper.Tests
             return (PluginHelper)Activator.CreateInstance(typeof(PluginHelper), true);
         }
 
+        /// <summary>
+        /// Writes ConfigModule.json (deletes it for null) and loads the plug-ins, keeping both dictionaries
+        /// </summary>
         private void Load(PluginHelper helper, string configJson)
         {
-            File.WriteAllText(ConfigPath, configJson);
+            if (configJson == null)
+            {
+                File.Delete(ConfigPath);
+            }
+            else
+            {
+                File.WriteAllText(ConfigPath, configJson);
+            }
             helper.SetEventPluginCOMMPathDictionaryInitReady(dic => commPaths = dic);
             helper.SetEventPluginInfoDictionaryInitReady(dic => infos = dic);
             helper.LoadMefDll();
@@ -142,12 +152,7 @@ namespace MEFPluginHelper.Tests
         [Fact]
         public void LoadMefDll_WithoutConfigFile_HandsOverEmptyDictionaries()
         {
-            PluginHelper helper = NewPluginHelper();
-            File.Delete(ConfigPath);
-            helper.SetEventPluginCOMMPathDictionaryInitReady(dic => commPaths = dic);
-            helper.SetEventPluginInfoDictionaryInitReady(dic => infos = dic);
-
-            helper.LoadMefDll();
+            Load(NewPluginHelper(), null);
 
             Assert.Empty(commPaths);
             Assert.Empty(infos);
