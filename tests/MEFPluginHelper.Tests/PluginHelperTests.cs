@@ -71,17 +71,20 @@ namespace MEFPluginHelper.Tests
             var loadCompleted = new List<string>();
             helper.SetEventSinglePluginLoadCompleted((functionType, isSuccess) => loadCompleted.Add(functionType + ":" + isSuccess));
 
-            Load(helper, ConfigJson(TestDll, PageSet(110, 1, "DisplayMain"), PageSet(110, 2, "DisplayMenu"), PageSet(230, 1, "Parent")));
+            // same-type page sets apart from each other, and same-type children under two parents
+            Load(helper, ConfigJson(TestDll, PageSet(110, 1, "DisplayMain"), PageSet(230, 1, "Parent"), PageSet(110, 2, "DisplayMenu"), PageSet(230, 1, "SecondParent")));
 
             var expected = new Dictionary<string, int>
             {
                 ["MainWindow:DisplayMain"] = 110000,
-                ["MainWindow:DisplayMenu"] = 110001,
                 ["MainWindow:Parent"] = 230000,
                 ["MainWindow:Parent:Child"] = 110100,
+                ["MainWindow:DisplayMenu"] = 110001,
+                ["MainWindow:SecondParent"] = 230001,
+                ["MainWindow:SecondParent:Child"] = 110101,
             };
             Assert.Equal(expected, commPaths);
-            Assert.Equal(new[] { 110000, 110001, 230000, 110100 }, infos.Keys);
+            Assert.Equal(new[] { 110000, 230000, 110100, 110001, 230001, 110101 }, infos.Keys);
             Assert.Equal(2, infos[110001].PageControlType);
             Assert.Equal(new[] { "110:True" }, loadCompleted);
             foreach (KeyValuePair<string, int> pair in expected)
@@ -96,6 +99,7 @@ namespace MEFPluginHelper.Tests
                 Assert.Equal(infos[pair.Value].FunctionType, (int)command["Parameters"][0]["ProArtFunctionType"]);
             }
             Assert.Contains(infos[110100].Plugin, ((RecordingPlugin)infos[230000].Plugin).ChildPlugins);
+            Assert.Contains(infos[110101].Plugin, ((RecordingPlugin)infos[230001].Plugin).ChildPlugins);
         }
 
         [Fact]

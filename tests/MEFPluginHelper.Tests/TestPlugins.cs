@@ -114,4 +114,13 @@ namespace MEFPluginHelper.Tests
             return PluginHelperTests.ConfigJson(typeof(ChildPlugin).Assembly.Location, PluginHelperTests.PageSet(110, 1, "Child"));
         }
     }
+
+    [Export(typeof(IASUSPlugin))]
+    public class SecondParentPlugin : ParentPlugin
+    {
+        public override string GetPluginName()
+        {
+            return "SecondParent";
+        }
+    }
 }

@@ -129,6 +129,11 @@ namespace MEFPluginHelper.Helpers.Plugin
         private readonly Dictionary<string, int> pluginCOMMPathDic = new Dictionary<string, int>();
         private readonly Dictionary<int, PluginInfo> pluginInfoDic = new Dictionary<int, PluginInfo>();
 
+        /// <summary>
+        /// Next device counter of each functionType and parent level, kept across all parents
+        /// </summary>
+        private readonly Dictionary<int, int> deviceCounterDic = new Dictionary<int, int>();
+
         public class PluginInfo
         {
             public int FunctionType
@@ -292,9 +297,6 @@ namespace MEFPluginHelper.Helpers.Plugin
             }
 
 
-            int deviceTypeRecord = 999;
-            int deviceCounter = 0;
-
             foreach (Item item in configJsonObject.Items)
             {
                 IEnumerable<Info> sets = null;
@@ -317,19 +319,13 @@ namespace MEFPluginHelper.Helpers.Plugin
                             {
                                 LogHelper.Log(TAG, "moduleName: " + pageSet.moduleName + ", matched.");
                                 LogHelper.Log(TAG, "Start initial child plugin event, plugin name = " + plugin.GetPluginName());
-                                //Set DeviceTypeID
-                                //Use ProArt functionType
-                                if (pageSet.functionType != deviceTypeRecord)
-                                {
-                                    deviceTypeRecord = pageSet.functionType;
-                                    deviceCounter = 0;
-                                }
-                                else
-                                {
-                                    deviceCounter++;
-                                }
-
                                 int parentLevel = parentName.Count(c => c == ':');
+
+                                //Set DeviceTypeID
+                                //Use ProArt functionType, counted per functionType and parent level
+                                int deviceTypeKey = (pageSet.functionType * 1000) + (parentLevel * 100);
+                                deviceCounterDic.TryGetValue(deviceTypeKey, out int deviceCounter);
+                                deviceCounterDic[deviceTypeKey] = deviceCounter + 1;
 
                                 string path = parentName + ":" + pageSet.moduleName;
 
