@@ -336,7 +336,7 @@ namespace MEFPluginHelper.Helpers.Plugin
                                 //value = (15 * 1000) + (0 * 100) + 1 = (MainWindow -> moduleName 3)
                                 //value = (15 * 1000) + (1 * 100) + 1 = (moduleName 3 -> moduleName 4)
 
-                                int deviceTypeID = (pageSet.functionType * 1000) + (parentLevel * 100) + deviceCounter;
+                                int deviceTypeID = deviceTypeKey + deviceCounter;
 
                                 plugin.SetPluginID(deviceTypeID);
                                 //Generation of COMM path
