@@ -211,7 +211,7 @@ namespace MEFPluginHelper.Helpers.Plugin
                             LogHelper.Log(TAG, "Initial " + pluginInfo.Value.Plugin.GetPluginName());
                             pluginInfo.Value.Plugin.Initial();
 
-                            if (pluginInfo.Value.FunctionType != 110)
+                            if (pluginInfo.Value.FunctionType != GlobalVariable.ProArtFunctionType.Display)
                             {
                                 GlobalVariable.PluginInitCount++;
                             }
@@ -299,11 +299,7 @@ namespace MEFPluginHelper.Helpers.Plugin
 
             foreach (Item item in configJsonObject.Items)
             {
-                IEnumerable<Info> sets = null;
-
-                sets = item.pageSets;
-
-                foreach (Info pageSet in sets)
+                foreach (Info pageSet in item.pageSets)
                 {
                     if (pageSet.isEnable == 0)
                     {
@@ -353,7 +349,7 @@ namespace MEFPluginHelper.Helpers.Plugin
                                 JObject jsonParams = new JObject(new JProperty("ProArtFunctionType", pageSet.functionType));
                                 jsonParamsArray.Add(jsonParams);
 
-                                plugin.GetPluginData(300, jsonCommand.ToString());
+                                plugin.GetPluginData(GlobalVariable.ProArtFunctionType.ProArtCreatorHub, jsonCommand.ToString());
 
                                 if (EventAppLoadingPageShow != null)
                                 {
