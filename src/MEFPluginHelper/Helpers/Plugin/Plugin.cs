@@ -6,7 +6,7 @@ namespace MEFPluginHelper.Helpers.Plugin
 
     public delegate void EventHandlerSinglePluginLoadCompleted(int functionType, bool isSuccess);
 
-    public delegate void EventHandlerPluginCOMMPathDictionaryInitReady(Dictionary<string, int> pluginCOMMPathoDic);
+    public delegate void EventHandlerPluginCOMMPathDictionaryInitReady(Dictionary<string, int> pluginCOMMPathDic);
 
     public delegate void EventHandlerPluginInfoDictionaryInitReady(Dictionary<int, PluginInfo> pluginInfoDic);
 }

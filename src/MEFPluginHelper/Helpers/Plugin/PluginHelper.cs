@@ -178,11 +178,11 @@ namespace MEFPluginHelper.Helpers.Plugin
             {
                 foreach (var item in config.Items)
                 {
-                    foreach (var sets in item.pageSets)
+                    foreach (var pageSet in item.pageSets)
                     {
-                        LogHelper.Log(TAG, "module moduleName: " + sets.moduleName);
-                        LogHelper.Log(TAG, "module deviceType: " + sets.functionType);
-                        LogHelper.Log(TAG, "module isEnable: " + sets.isEnable);
+                        LogHelper.Log(TAG, "module moduleName: " + pageSet.moduleName);
+                        LogHelper.Log(TAG, "module deviceType: " + pageSet.functionType);
+                        LogHelper.Log(TAG, "module isEnable: " + pageSet.isEnable);
                     }
                 }
             }
@@ -268,13 +268,13 @@ namespace MEFPluginHelper.Helpers.Plugin
 
                     try
                     {
-                        if (!IsExportBRIVERIAPluginInterface(dllPath, out var plugin))
+                        if (!IsExportBRIVERIAPluginInterface(dllPath, out var exportedPlugins))
                         {
                             continue;
                         }
-                        if (plugin != null)
+                        if (exportedPlugins != null)
                         {
-                            plugins.AddRange(plugin);
+                            plugins.AddRange(exportedPlugins);
                         }
 
                     }
