@@ -1,7 +1,7 @@
 namespace MEFPluginHelper.Helpers.Config
 {
     /// <summary>
-    /// specify ProArt Def.json file format
+    /// specify ConfigModule.json format
     /// </summary>
     public class ConfigJsonObject
     {
@@ -9,7 +9,7 @@ namespace MEFPluginHelper.Helpers.Config
     }
 
     /// <summary>
-    /// specify dll item information in ProArt Def.json file
+    /// specify dll item information in ConfigModule.json
     /// </summary>
     public class Item
     {
@@ -18,20 +18,20 @@ namespace MEFPluginHelper.Helpers.Config
     }
 
     /// <summary>
-    /// specify moduleName and type in ProArt Def.json file
+    /// specify moduleName and type in ConfigModule.json
     /// </summary>
     public class Info
     {
         /// <summary>
-        /// specify functionType in ProArt Def.json file
+        /// specify functionType in ConfigModule.json
         /// </summary>
         public int functionType { get; set; }
         /// <summary>
-        /// specify pageControlType in ProArt Def.json file
+        /// specify pageControlType in ConfigModule.json
         /// </summary>
         public int pageControlType { get; set; }
         /// <summary>
-        /// the name in ProArt Def.json file must match the name in each dll
+        /// the name in ConfigModule.json must match the name in each dll
         /// </summary>
         public string moduleName { get; set; }
         /// <summary>
